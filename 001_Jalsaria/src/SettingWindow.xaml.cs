@@ -73,6 +73,11 @@ namespace Jalsaria
             Process.Start(Global.WebPath);
         }
 
+        private void CamWeb_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            Bi.IsBusy = false;
+        }
+
         private bool SettingWindow_oncontextmenu()
         {
             return true;

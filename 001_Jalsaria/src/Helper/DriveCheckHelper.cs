@@ -1,4 +1,3 @@
-using Jalsaria.Global;
 using ObriRel;
 using System;
 using System.Net.NetworkInformation;
@@ -93,15 +92,15 @@ namespace Jalsaria.Helper
                 // after its own call.
                 cryptCtl.GetCertInfo(strCert, 71);
                 taxInfoMsg.TaxpayerId = cryptCtl.strResult;
-                Global.Global.TaxpayerCode = taxInfoMsg.TaxpayerId;
+                Global.TaxpayerCode = taxInfoMsg.TaxpayerId;
                 cryptCtl.GetCertInfo(strCert, 27);
                 taxInfoMsg.OrgName = cryptCtl.strResult;
-                Global.Global.TaxpayerName = taxInfoMsg.OrgName;
+                Global.TaxpayerName = taxInfoMsg.OrgName;
                 cryptCtl.GetCertInfo(strCert, 70);
                 taxInfoMsg.DiscId = cryptCtl.strResult;
                 // Drops the first two characters: "AB123" becomes "123". A two-character value
                 // becomes empty, and a shorter one is kept whole.
-                Global.Global.TaxDeviceNo = taxInfoMsg.DiscId.Length >= 2 ? taxInfoMsg.DiscId.Substring(2) : taxInfoMsg.DiscId;
+                Global.TaxDeviceNo = taxInfoMsg.DiscId.Length >= 2 ? taxInfoMsg.DiscId.Substring(2) : taxInfoMsg.DiscId;
                 cryptCtl.CloseDevice();
                 return taxInfoMsg;
             }

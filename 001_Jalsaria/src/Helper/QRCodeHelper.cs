@@ -18,11 +18,11 @@ namespace Jalsaria.Helper
             String CBarcodeString;
             try
             {
-                CBarcodeString = Global.Global.DictSystemParam["100101"] + "?P=" + info.TaxpayerSeq;//服务端url + 税务编码
+                CBarcodeString = Global.DictSystemParam["100101"] + "?P=" + info.TaxpayerSeq;//服务端url + 税务编码
                 QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
                 // Each QR module is drawn 7 pixels wide.
                 qrCodeEncoder.QRCodeScale = 7;
-                Global.Global.QrCodePic = qrCodeEncoder.Encode(CBarcodeString, Encoding.UTF8);
+                Global.QrCodePic = qrCodeEncoder.Encode(CBarcodeString, Encoding.UTF8);
                 flag = "成功";
             }
             catch (Exception ex)

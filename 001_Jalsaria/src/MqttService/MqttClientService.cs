@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Jalsaria.Global;
 using Newtonsoft.Json;
 using Comm = uPLibrary.Networking.M2Mqtt;
 
@@ -56,7 +55,7 @@ namespace Jalsaria.MqttService
             {
                 // If a key is absent or the port text is not an integer, the error is only logged
                 // and SubscribeClient stays null.
-                SubscribeClient = new Comm.MqttClient(Global.Global.DictSystemParam["100201"], int.Parse(Global.Global.DictSystemParam["100202"]));
+                SubscribeClient = new Comm.MqttClient(Global.DictSystemParam["100201"], int.Parse(Global.DictSystemParam["100202"]));
                 
             }
             catch (Exception ex)
@@ -77,7 +76,7 @@ namespace Jalsaria.MqttService
                     return true;
                 }
                 // TaxpayerSeq is passed as both the user name and the password.
-                SubscribeClient.Connect(Global.Global.ClientId, Global.Global.TaxpayerSeq, Global.Global.TaxpayerSeq);
+                SubscribeClient.Connect(Global.ClientId, Global.TaxpayerSeq, Global.TaxpayerSeq);
                 if (SubscribeClient.IsConnected)
                 {
                     flag = true;
@@ -100,6 +99,7 @@ namespace Jalsaria.MqttService
                 // QoS 1 with retain set. The broker may deliver the message more than once, and it
                 // keeps the last message on the topic for later subscribers.
                 SubscribeClient.Publish(targetId, Encoding.UTF8.GetBytes(jsonString), Comm.Protocol.MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE, true);
+                flag = true;
             }
             catch (Exception ex)
             {

@@ -18,7 +18,6 @@ using System.Windows.Threading;
 using Jalsaria.Helper;
 using VelroDex;
 using Jalsaria.MqttService;
-using Jalsaria.View;
 using Jalsaria.Xml;
 using Jalsaria.XmlService;
 using ObriRel;
