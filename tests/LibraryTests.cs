@@ -60,7 +60,7 @@ namespace Jalsaria.Tests
 
         internal static string ReadLog(string name)
         {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestLog", name);
+            string path = Path.Combine(Folder, "TestLog", name);
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (StreamReader reader = new StreamReader(stream))
             {

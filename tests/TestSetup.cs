@@ -8,9 +8,13 @@ namespace Jalsaria.Tests
     /// <summary>Log4net from the tests' own configuration, and a fresh database for each test.</summary>
     public abstract class TestSetup
     {
+        /// <summary>The test assembly's folder (tests run outside an AppDomain of their own).</summary>
+        internal static readonly string Folder = Path.GetDirectoryName(typeof(TestSetup).Assembly.Location);
+
         static TestSetup()
         {
-            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
+            log4net.GlobalContext.Properties["LogFolder"] = Path.Combine(Folder, "TestLog");
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(Folder, "log4net.config")));
         }
 
         protected TestSetup()

@@ -172,10 +172,11 @@ namespace uPLibrary.Networking.M2Mqtt
             {
                 Send(0xE0, new byte[0]);
             }
-            finally
+            catch (Exception)
             {
-                Close();
+                // The link is already gone: nothing left to tell the broker.
             }
+            Close();
         }
 
         private void ReceiveLoop()
