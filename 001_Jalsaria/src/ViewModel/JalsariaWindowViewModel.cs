@@ -306,7 +306,7 @@ namespace Jalsaria.ViewModel
         public string NewInfoTelephone
         {
             get { return newInfoTelephone; }
-            set { newInfoTelephone = value; RaisePropertyChanged("newInfoTelephone"); }
+            set { newInfoTelephone = value; RaisePropertyChanged("NewInfoTelephone"); }
         }
         /// <summary>
         /// 开户银行
@@ -314,7 +314,7 @@ namespace Jalsaria.ViewModel
         public string NewInfoBank
         {
             get { return newInfoBank; }
-            set { newInfoBank = value; RaisePropertyChanged("newInfoBank"); }
+            set { newInfoBank = value; RaisePropertyChanged("NewInfoBank"); }
         }
         /// <summary>
         /// 银行账户
