@@ -59,20 +59,30 @@ namespace LanlerioServer
         public void Start()
         {
             listener.Start();
-            new Thread(() =>
+            listener.BeginGetContext(Accept, null);
+        }
+
+        /// <summary>Takes one request and waits for the next, with no thread of its own left blocked.</summary>
+        private void Accept(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try
             {
-                while (listener.IsListening)
-                {
-                    try
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        ThreadPool.QueueUserWorkItem(o => Handle(context));
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
+                context = listener.EndGetContext(result);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            try
+            {
+                listener.BeginGetContext(Accept, null);
+            }
+            catch (Exception)
+            {
+                // Closed meanwhile: this request is the last.
+            }
+            Handle(context);
         }
 
         public void Dispose()
