@@ -31,32 +31,14 @@ namespace uPLibrary.Networking.M2Mqtt.Messages
 
     public class MqttMsgPublishedEventArgs : EventArgs
     {
-        public MqttMsgPublishedEventArgs(ushort messageId)
-        {
-            MessageId = messageId;
-        }
-
-        public ushort MessageId { get; private set; }
     }
 
     public class MqttMsgSubscribedEventArgs : EventArgs
     {
-        public MqttMsgSubscribedEventArgs(ushort messageId)
-        {
-            MessageId = messageId;
-        }
-
-        public ushort MessageId { get; private set; }
     }
 
     public class MqttMsgUnsubscribedEventArgs : EventArgs
     {
-        public MqttMsgUnsubscribedEventArgs(ushort messageId)
-        {
-            MessageId = messageId;
-        }
-
-        public ushort MessageId { get; private set; }
     }
 }
 
@@ -161,7 +143,7 @@ namespace uPLibrary.Networking.M2Mqtt
             if (qosLevel > 0) WriteUShort(body, messageId);
             body.Write(message, 0, message.Length);
             Send((byte)(0x30 | (qosLevel << 1) | (retain ? 1 : 0)), body.ToArray());
-            if (qosLevel == 0) MqttMsgPublished?.Invoke(this, new MqttMsgPublishedEventArgs(messageId));
+            if (qosLevel == 0) MqttMsgPublished?.Invoke(this, new MqttMsgPublishedEventArgs());
             return messageId;
         }
 
@@ -207,13 +189,13 @@ namespace uPLibrary.Networking.M2Mqtt
                             Send(0x70, new[] { body[0], body[1] });
                             break;
                         case 0x40:
-                            MqttMsgPublished?.Invoke(this, new MqttMsgPublishedEventArgs(ReadId(body)));
+                            MqttMsgPublished?.Invoke(this, new MqttMsgPublishedEventArgs());
                             break;
                         case 0x90:
-                            MqttMsgSubscribed?.Invoke(this, new MqttMsgSubscribedEventArgs(ReadId(body)));
+                            MqttMsgSubscribed?.Invoke(this, new MqttMsgSubscribedEventArgs());
                             break;
                         case 0xB0:
-                            MqttMsgUnsubscribed?.Invoke(this, new MqttMsgUnsubscribedEventArgs(ReadId(body)));
+                            MqttMsgUnsubscribed?.Invoke(this, new MqttMsgUnsubscribedEventArgs());
                             break;
                     }
                 }
@@ -251,11 +233,6 @@ namespace uPLibrary.Networking.M2Mqtt
         {
             int id = Interlocked.Increment(ref lastMessageId) % 0xFFFF;
             return (ushort)(id == 0 ? Interlocked.Increment(ref lastMessageId) % 0xFFFF : id);
-        }
-
-        private static ushort ReadId(byte[] body)
-        {
-            return (ushort)((body[0] << 8) | body[1]);
         }
 
         private void Send(byte header, byte[] body)
