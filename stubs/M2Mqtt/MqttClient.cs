@@ -231,8 +231,8 @@ namespace uPLibrary.Networking.M2Mqtt
 
         private ushort NextMessageId()
         {
-            int id = Interlocked.Increment(ref lastMessageId) % 0xFFFF;
-            return (ushort)(id == 0 ? Interlocked.Increment(ref lastMessageId) % 0xFFFF : id);
+            // 1 to 65535: MQTT reserves 0.
+            return (ushort)((uint)Interlocked.Increment(ref lastMessageId) % 0xFFFF + 1);
         }
 
         private void Send(byte header, byte[] body)
