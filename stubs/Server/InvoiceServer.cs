@@ -25,7 +25,7 @@ namespace LanlerioServer
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private readonly HttpListener listener = new HttpListener();
         private readonly object keep = new object();
-        private readonly Dictionary<string, Dictionary<string, string>> companies = new Dictionary<string, Dictionary<string, string>>();
+        private readonly HashSet<string> companies = new HashSet<string>();
         private readonly Dictionary<string, XElement> buyers;
 
         public static void Main(string[] args)
@@ -159,8 +159,7 @@ namespace LanlerioServer
                             return Reply(business, "纳税人识别号、税盘编号和企业名称不能为空", null);
                         }
                         string seq = field("TaxpayerSeq") != "" ? field("TaxpayerSeq") : Guid.NewGuid().ToString("N");
-                        companies[seq] = content.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
-                        companies[seq]["UpdateDate"] = now;
+                        companies.Add(seq);
                         return Reply(business, null, new XElement("TaxpayerInfoResponse", new XElement("TaxpayerSeq", seq), new XElement("UpdateDate", now)));
                     case "UploadQRCODE":
                         string code = Encoding.UTF8.GetString(Convert.FromBase64String(field("QRCODE")));
@@ -177,7 +176,7 @@ namespace LanlerioServer
                         }
                         return Reply(business, null, invoice);
                     case "UploadVersion":
-                        if (!companies.ContainsKey(field("TaxpayerSeq")))
+                        if (!companies.Contains(field("TaxpayerSeq")))
                         {
                             return Reply(business, "未知的企业", null);
                         }
