@@ -17,13 +17,13 @@ namespace Jalsaria.Tests
             }
         }
 
-        private static Msg Read(string count)
+        private static Msg Read(string count, string type = "1", string deviceNo = "661234567890")
         {
             Environment.SetEnvironmentVariable("TAXDEVICE_COUNT", count);
-            Environment.SetEnvironmentVariable("TAXDEVICE_TYPE", "1");
+            Environment.SetEnvironmentVariable("TAXDEVICE_TYPE", type);
             Environment.SetEnvironmentVariable("TAXDEVICE_TAXPAYER_ID", "91110000SELLER01");
             Environment.SetEnvironmentVariable("TAXDEVICE_NAME", "卖方公司");
-            Environment.SetEnvironmentVariable("TAXDEVICE_NO", "661234567890");
+            Environment.SetEnvironmentVariable("TAXDEVICE_NO", deviceNo);
             return DriveCheckHelper.GetTaxInfo();
         }
 
@@ -48,6 +48,20 @@ namespace Jalsaria.Tests
 
             Assert.Equal(code, msg.Code);
             Assert.Equal(message, msg.MsgData);
+        }
+
+        [Theory]
+        [InlineData("3", "661234567890", 3)]
+        [InlineData("1", null, 1)]
+        public void SeveralByTypeOrADeviceThatDoesNotOpenIsReportedAndKeepsTheBoundCompany(string type, string deviceNo, int code)
+        {
+            Global.TaxpayerCode = "91110000BOUND001";
+
+            Msg msg = Read("10", type, deviceNo);
+
+            Assert.Equal(code, msg.Code);
+            Assert.False(string.IsNullOrEmpty(msg.MsgData));
+            Assert.Equal("91110000BOUND001", Global.TaxpayerCode);
         }
     }
 }

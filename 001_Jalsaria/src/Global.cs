@@ -104,7 +104,7 @@ namespace Jalsaria
         /// <summary>
         /// Etic更新备份文件夹
         /// </summary>
-        public static string JalsariaUpdateBackPath = $"{Environment.CurrentDirectory}\\JalsariaUpdate";
+        public static string JalsariaUpdateBackPath = $"{AppDomain.CurrentDomain.SetupInformation.ApplicationBase}JalsariaUpdate";
         /// <summary>
         /// 二维码logo图片路径
         /// </summary>
@@ -177,13 +177,24 @@ namespace Jalsaria
                     // The logo is scaled to a fifth of the QR image and centred on it. For a
                     // 250×250 code, a 50×50 logo is drawn at (100,100). It is drawn onto the
                     // shared QrCodePic itself, not onto a copy.
-                    Bitmap Logo = new Bitmap(new Bitmap(QrCodeLogoPath), QrCodePic.Width / 5, QrCodePic.Height / 5);
-                    Graphics g = Graphics.FromImage(QrCodePic);
-                    int x = QrCodePic.Width / 2 - Logo.Width / 2;
-                    int y = QrCodePic.Height / 2 - Logo.Height / 2;
-                    g.DrawImage(Logo, x, y);
+                    using (Bitmap logoFile = new Bitmap(QrCodeLogoPath))
+                    using (Bitmap Logo = new Bitmap(logoFile, QrCodePic.Width / 5, QrCodePic.Height / 5))
+                    using (Graphics g = Graphics.FromImage(QrCodePic))
+                    {
+                        int x = QrCodePic.Width / 2 - Logo.Width / 2;
+                        int y = QrCodePic.Height / 2 - Logo.Height / 2;
+                        g.DrawImage(Logo, x, y);
+                    }
                 }
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(QrCodePic.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                IntPtr hBitmap = QrCodePic.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    NativeMethods.DeleteObject(hBitmap);
+                }
             }
             catch (Exception)
             {
@@ -336,9 +347,9 @@ namespace Jalsaria
             UpdateIsContinue("0");
             BackupDatabase();
             CloseComBarHelper();
-            // The updater path comes from the current directory, not from ApplicationBase as the
-            // database path does. The updater starts before this process exits.
-            Process.Start($"{Environment.CurrentDirectory}\\JalsariaUpdate.exe");
+            // The updater lies beside the program, as the database does. It starts before this
+            // process exits.
+            Process.Start($"{AppDomain.CurrentDomain.SetupInformation.ApplicationBase}JalsariaUpdate.exe");
             Environment.Exit(0);
         }
 
@@ -573,8 +584,8 @@ namespace Jalsaria
                         // when the same port object is opened again.
                         CommBar.serialPort.DataReceived -= new SerialDataReceivedEventHandler(SerialPort_DataReceived);
                         CommBar.serialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
+                        success = true;
                     }
-                    success = true;
                 }
             }
             catch (Exception)

@@ -83,7 +83,9 @@ namespace Jalsaria
                         // the write reach the outer catch and the log.
                         try
                         {
-                            Global.QrCodePic.Save(win.FileName);
+                            // The data follows the chosen filter: 1 JPG, 2 PNG, 3 BMP.
+                            Global.QrCodePic.Save(win.FileName, win.FilterIndex == 1 ? System.Drawing.Imaging.ImageFormat.Jpeg
+                                : win.FilterIndex == 3 ? System.Drawing.Imaging.ImageFormat.Bmp : System.Drawing.Imaging.ImageFormat.Png);
                             MessageBoxWindow mWindow = new MessageBoxWindow("保存二维码成功!", "提示", EmbButton.OK);
                             ((Window)mWindow).ShowDialog();
                         }

@@ -1,6 +1,7 @@
 // Stand-in for the tax device's certificate control (Cryp_Ctl.CryptCtl). The device is not
 // rebuilt: its certificate fields come from environment variables, TAXDEVICE_TAXPAYER_ID (71),
-// TAXDEVICE_NAME (27) and TAXDEVICE_NO (70). Without TAXDEVICE_NO no device is there.
+// TAXDEVICE_NAME (27) and TAXDEVICE_NO (70). Without TAXDEVICE_NO no device is there: OpenDevice
+// fails with error 1 and says so in strResult.
 using System;
 
 namespace Cryp_Ctl
@@ -17,7 +18,7 @@ namespace Cryp_Ctl
         {
             opened = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("TAXDEVICE_NO"));
             ErrCode = opened ? 0 : 1;
-            strResult = "";
+            strResult = opened ? "" : "未找到税盘";
         }
 
         public void GetCertInfo(string cert, int type)

@@ -11,8 +11,10 @@ namespace Jalsaria.Helper
     {
         /// <summary>
         /// Reads the taxpayer id, name and device number from the single plugged-in device and
-        /// copies them into Global. Code 0 means no device or more than one. Code -100 means an
-        /// exception was thrown, for example when CryptCtl cannot be created.
+        /// copies them into Global. Code 0 means no device or more than one, code 3 several by
+        /// the type query, and any other nonzero code a device that did not open; Global is then
+        /// left as it was. Code -100 means an exception was thrown, for example when CryptCtl
+        /// cannot be created.
         /// </summary>
         public static Msg GetTaxInfo()
         {
@@ -56,11 +58,13 @@ namespace Jalsaria.Helper
                 {
                     taxInfoMsg.Code = type;
                     taxInfoMsg.MsgData = "请插入税控盘或者金税盘";
+                    return taxInfoMsg;
                 }
                 else if (type == 3)
                 {
                     taxInfoMsg.Code = type;
                     taxInfoMsg.MsgData = "当前机器有多个盘,请拔掉其它的盘,只保留一个";
+                    return taxInfoMsg;
                 }
 
                 cryptCtl = new CryptCtl();
@@ -79,12 +83,18 @@ namespace Jalsaria.Helper
                 var retMsg = cryptCtl.strResult;
                 var errCode = cryptCtl.ErrCode;
                 taxInfoMsg.Code = errCode;
-                // Any other error code is left in Code as returned.
+                // Any other error code is left in Code as returned, with the device's own text.
                 if (errCode == 0x0000b9)
                 {
                     //驱动安装出错
                     taxInfoMsg.Code = -1;
                     taxInfoMsg.MsgData = "请安装USB驱动后重试!";
+                    return taxInfoMsg;
+                }
+                if (errCode != 0)
+                {
+                    taxInfoMsg.MsgData = retMsg;
+                    return taxInfoMsg;
                 }
 
                 string strCert = "";

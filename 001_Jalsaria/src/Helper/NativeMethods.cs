@@ -27,6 +27,9 @@ namespace Jalsaria.Helper
         [DllImport(@"Lib\GetSKSB.dll")]
         internal static extern IntPtr GetSKSBCount();
 
+        [DllImport("gdi32.dll")]
+        internal static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// CharSet.Auto selects the Unicode entry point. BestFitMapping off stops unmappable
         /// characters from being replaced by look-alikes.

@@ -37,7 +37,7 @@ namespace Jalsaria.MqttService
         public void SetInstanceNull()
         {
             _instance = null;
-            if (SubscribeClient.IsConnected)
+            if (SubscribeClient != null && SubscribeClient.IsConnected)
             {
                 SubscribeClient.Disconnect();
             }

@@ -513,8 +513,11 @@ namespace Jalsaria.ViewModel
                 {
                     IsBusy = false;
                     // On failure the service's seq output carries the error text, shown in the
-                    // second message box below, not a sequence number.
-                    NewEnterInfo.TaxpayerSeq = string.IsNullOrEmpty(seq) ? "" : seq;
+                    // second message box below, not a sequence number, so it is not kept.
+                    if (task.Result)
+                    {
+                        NewEnterInfo.TaxpayerSeq = string.IsNullOrEmpty(seq) ? "" : seq;
+                    }
                     if (!task.Result)
                     {
                         #region 保存数据到服务器失败
@@ -650,6 +653,7 @@ namespace Jalsaria.ViewModel
                 if (checkedKeys.Count > 0)
                 {
                     SqlliteHelper.Instance.DeleteCheckedInvoiceInfo(checkedKeys);
+                    Global.Count -= checkedKeys.Count;
                 }
                 LoadInvoiceInfo();
 
@@ -888,7 +892,7 @@ namespace Jalsaria.ViewModel
                 dictObcInvoiceinfoCheckStatus[item.InvoiceInfo.InvoiceKey] = IsAllChecked;
                 if (IsAllChecked)
                 {
-                    Global.Count = dictObcInvoiceinfoCheckStatus.Count;
+                    Global.Count = ObcInvoiceinfo.Count;
                 }
                 else
                 {
@@ -1176,9 +1180,9 @@ namespace Jalsaria.ViewModel
         /// <returns></returns>
         private bool IsPhone(string phone)
         {
-            // Eleven digits starting with 13, 15 or 18. Example: 13812345678 passes and
-            // 17012345678 fails.
-            return Regex.IsMatch(phone, @"^(13|15|18)[0-9]{9}$");
+            // Eleven digits starting with 13 to 19. Example: 17012345678 passes and
+            // 12012345678 fails.
+            return Regex.IsMatch(phone, @"^1[3-9][0-9]{9}$");
         }
         private bool IsTelPhone(string phone)
         {
