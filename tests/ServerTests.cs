@@ -114,16 +114,16 @@ namespace Jalsaria.Tests
             BindSavedCompany();
 
             Scan("BUYER0000001");
-            DataTable rows = SqlliteHelper.Instance.GetInvoiceInfo();
+            DataTable rows = SqliteHelper.Instance.GetInvoiceInfo();
             Assert.Single(rows.Rows);
             Assert.Equal("INV-0001", rows.Rows[0]["InvoiceKey"]);
             Assert.Equal("示例市示例路1号", rows.Rows[0]["Address"]);
             Assert.Equal("示例银行示例支行", rows.Rows[0]["Bank"]);
 
             InvoiceInfo changed = new InvoiceInfo { InvoiceKey = "INV-0001", TaxpayerName = "旧名称" };
-            SqlliteHelper.Instance.UpdateInvoiceInfo(changed);
+            SqliteHelper.Instance.UpdateInvoiceInfo(changed);
             Scan("BUYER0000001");
-            rows = SqlliteHelper.Instance.GetInvoiceInfo();
+            rows = SqliteHelper.Instance.GetInvoiceInfo();
             Assert.Single(rows.Rows);
             Assert.Equal("示例采购有限公司", rows.Rows[0]["TaxpayerName"]);
         }
@@ -141,7 +141,7 @@ namespace Jalsaria.Tests
             Global.TaxpayerSeq = seq;
             Scan("NOSUCHCODE01");
 
-            Assert.Empty(SqlliteHelper.Instance.GetInvoiceInfo().Rows);
+            Assert.Empty(SqliteHelper.Instance.GetInvoiceInfo().Rows);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Jalsaria.Tests
         [Fact]
         public void NewDatabaseHasSeededSystemConfig()
         {
-            var rows = SqlliteHelper.Instance.GetSystemConfig().Rows.Cast<DataRow>().Select(r => r["key"].ToString());
+            var rows = SqliteHelper.Instance.GetSystemConfig().Rows.Cast<DataRow>().Select(r => r["key"].ToString());
             Assert.Equal(new[] { "COMMNUM", "ISCONTINUE", "VERSION" }, rows.OrderBy(k => k));
         }
 
@@ -32,14 +32,14 @@ namespace Jalsaria.Tests
         public void AddedBuyerIsFoundAndUpdated()
         {
             InvoiceInfo buyer = Buyer("k1", "甲公司", "9111");
-            Assert.False(SqlliteHelper.Instance.IsExsitInvoiceInfo(buyer));
+            Assert.False(SqliteHelper.Instance.IsExistInvoiceInfo(buyer));
 
-            Assert.Equal(1, SqlliteHelper.Instance.AddInvoiceInfo(buyer));
-            Assert.True(SqlliteHelper.Instance.IsExsitInvoiceInfo(buyer));
+            Assert.Equal(1, SqliteHelper.Instance.AddInvoiceInfo(buyer));
+            Assert.True(SqliteHelper.Instance.IsExistInvoiceInfo(buyer));
 
             buyer.Status = "已导入";
-            Assert.Equal(1, SqlliteHelper.Instance.UpdateInvoiceInfo(buyer));
-            DataTable rows = SqlliteHelper.Instance.GetInvoiceInfo();
+            Assert.Equal(1, SqliteHelper.Instance.UpdateInvoiceInfo(buyer));
+            DataTable rows = SqliteHelper.Instance.GetInvoiceInfo();
             Assert.Single(rows.Rows);
             Assert.Equal("已导入", rows.Rows[0]["STATUS"]);
         }
@@ -47,13 +47,13 @@ namespace Jalsaria.Tests
         [Fact]
         public void ListIsNewestFirstAndSearchMatchesNameOrTaxNumber()
         {
-            SqlliteHelper.Instance.AddInvoiceInfo(Buyer("old", "甲公司", "9111", date: "2026-01-01 10:00:00"));
-            SqlliteHelper.Instance.AddInvoiceInfo(Buyer("new", "乙公司", "9222", date: "2026-02-01 10:00:00"));
+            SqliteHelper.Instance.AddInvoiceInfo(Buyer("old", "甲公司", "9111", date: "2026-01-01 10:00:00"));
+            SqliteHelper.Instance.AddInvoiceInfo(Buyer("new", "乙公司", "9222", date: "2026-02-01 10:00:00"));
 
-            Assert.Equal(new[] { "new", "old" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
-            Assert.Equal(new[] { "old" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo("甲")));
-            Assert.Equal(new[] { "new" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo("922")));
-            Assert.Empty(Keys(SqlliteHelper.Instance.GetInvoiceInfo("丙")));
+            Assert.Equal(new[] { "new", "old" }, Keys(SqliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Equal(new[] { "old" }, Keys(SqliteHelper.Instance.GetInvoiceInfo("甲")));
+            Assert.Equal(new[] { "new" }, Keys(SqliteHelper.Instance.GetInvoiceInfo("922")));
+            Assert.Empty(Keys(SqliteHelper.Instance.GetInvoiceInfo("丙")));
         }
 
         [Fact]
@@ -61,27 +61,27 @@ namespace Jalsaria.Tests
         {
             foreach (string key in new[] { "a", "b", "c", "d", "e" })
             {
-                SqlliteHelper.Instance.AddInvoiceInfo(Buyer(key, "公司" + key, key, key == "e" ? "已导入" : "未导入"));
+                SqliteHelper.Instance.AddInvoiceInfo(Buyer(key, "公司" + key, key, key == "e" ? "已导入" : "未导入"));
             }
 
-            Assert.Equal(1, SqlliteHelper.Instance.DeleteImportedInvoiceInfo());
-            Assert.Equal(1, SqlliteHelper.Instance.DeleteInvoiceInfo(Buyer("a", "", "")));
-            Assert.Equal(2, SqlliteHelper.Instance.DeleteCheckedInvoiceInfo(new List<string> { "b", "c" }));
-            Assert.Equal(new[] { "d" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
-            Assert.Equal(1, SqlliteHelper.Instance.DeleteAllInvoiceInfo());
-            Assert.Empty(Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Equal(1, SqliteHelper.Instance.DeleteImportedInvoiceInfo());
+            Assert.Equal(1, SqliteHelper.Instance.DeleteInvoiceInfo(Buyer("a", "", "")));
+            Assert.Equal(2, SqliteHelper.Instance.DeleteCheckedInvoiceInfo(new List<string> { "b", "c" }));
+            Assert.Equal(new[] { "d" }, Keys(SqliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Equal(1, SqliteHelper.Instance.DeleteAllInvoiceInfo());
+            Assert.Empty(Keys(SqliteHelper.Instance.GetInvoiceInfo()));
         }
 
         [Fact]
         public void EnterInfoIsAddedAndUpdatedBySeq()
         {
             EnterInfo company = new EnterInfo { TaxpayerSeq = "s1", TaxpayerCode = "9111", TaxDeviceNo = "499", TaxpayerName = "甲公司", Address = "旧址" };
-            Assert.Equal(1, SqlliteHelper.Instance.AddEnterInfo(company));
+            Assert.Equal(1, SqliteHelper.Instance.AddEnterInfo(company));
 
             company.Address = "新址";
-            Assert.Equal(1, SqlliteHelper.Instance.UpdateEnterInfo(company));
+            Assert.Equal(1, SqliteHelper.Instance.UpdateEnterInfo(company));
 
-            DataTable rows = SqlliteHelper.Instance.GetEnterInfo();
+            DataTable rows = SqliteHelper.Instance.GetEnterInfo();
             Assert.Single(rows.Rows);
             Assert.Equal("新址", rows.Rows[0]["Address"]);
         }
@@ -102,21 +102,21 @@ namespace Jalsaria.Tests
         [Fact]
         public void RollBackRestoresOnlyAMissingOrEmptyDatabase()
         {
-            SqlliteHelper.Instance.AddInvoiceInfo(Buyer("saved", "甲公司", "9111"));
+            SqliteHelper.Instance.AddInvoiceInfo(Buyer("saved", "甲公司", "9111"));
             Global.BackupDatabase();
 
             File.WriteAllBytes(Global.DatabasePath, new byte[0]);
             Global.BackupDatabase();
             Global.RollBackDatabase();
-            Assert.Equal(new[] { "saved" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Equal(new[] { "saved" }, Keys(SqliteHelper.Instance.GetInvoiceInfo()));
 
             File.Delete(Global.DatabasePath);
             Global.RollBackDatabase();
-            Assert.Equal(new[] { "saved" }, Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Equal(new[] { "saved" }, Keys(SqliteHelper.Instance.GetInvoiceInfo()));
 
-            SqlliteHelper.Instance.DeleteAllInvoiceInfo();
+            SqliteHelper.Instance.DeleteAllInvoiceInfo();
             Global.RollBackDatabase();
-            Assert.Empty(Keys(SqlliteHelper.Instance.GetInvoiceInfo()));
+            Assert.Empty(Keys(SqliteHelper.Instance.GetInvoiceInfo()));
         }
 
         [Fact]

@@ -264,7 +264,7 @@ namespace Jalsaria
         {
             bool success = false;
             // Success means at least one row was changed. Zero rows count as failure.
-            if (SqlliteHelper.Instance.UpdateIsContinue(isContinue) > 0)
+            if (SqliteHelper.Instance.UpdateIsContinue(isContinue) > 0)
             {
                 success = true;
             }
@@ -452,13 +452,13 @@ namespace Jalsaria
                         int result = 0;
                         // The existence check decides between insert and update, so scanning the
                         // same buyer twice refreshes the row instead of adding a duplicate.
-                        if (!SqlliteHelper.Instance.IsExsitInvoiceInfo(invoiceInfo))
+                        if (!SqliteHelper.Instance.IsExistInvoiceInfo(invoiceInfo))
                         {
-                            result = SqlliteHelper.Instance.AddInvoiceInfo(invoiceInfo); ;
+                            result = SqliteHelper.Instance.AddInvoiceInfo(invoiceInfo); ;
                         }
                         else
                         {
-                            result = SqlliteHelper.Instance.UpdateInvoiceInfo(invoiceInfo);
+                            result = SqliteHelper.Instance.UpdateInvoiceInfo(invoiceInfo);
                         }
                         if (result > 0)
                         {
@@ -469,7 +469,7 @@ namespace Jalsaria
                             if (string.IsNullOrEmpty(code))
                             {
                                 invoiceInfo.Status = "已导入";
-                                SqlliteHelper.Instance.UpdateInvoiceInfo(invoiceInfo);
+                                SqliteHelper.Instance.UpdateInvoiceInfo(invoiceInfo);
                             }
                             // Listeners are notified whenever the row was stored, whether or not
                             // the hand-off to the invoicing software succeeded.
@@ -602,7 +602,7 @@ namespace Jalsaria
         {
             try
             {
-                System.Data.DataTable table = SqlliteHelper.Instance.GetSystemConfig();
+                System.Data.DataTable table = SqliteHelper.Instance.GetSystemConfig();
                 if (table != null && table.Rows.Count > 0)
                 {
                     if (DictSystemInfo == null)

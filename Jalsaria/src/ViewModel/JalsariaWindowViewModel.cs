@@ -492,10 +492,10 @@ namespace Jalsaria.ViewModel
                     mess.ShowDialog();
                     return;
                 }
-                string isExsitNull = CheckTextBox();
-                if (!string.IsNullOrEmpty(isExsitNull))
+                string checkMessage = CheckTextBox();
+                if (!string.IsNullOrEmpty(checkMessage))
                 {
-                    BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(isExsitNull, "提示", BrisaNo.MessageType.AllButton);
+                    BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(checkMessage, "提示", BrisaNo.MessageType.AllButton);
                     mes.ShowDialog();
                     return;
                 }
@@ -550,12 +550,12 @@ namespace Jalsaria.ViewModel
                     // the next save of the same company becomes an update.
                     if (string.IsNullOrEmpty(NewInfoTaxpayerSeq) || NewInfoTaxpayerSeq != NewEnterInfo.TaxpayerSeq)
                     {
-                        count = SqlliteHelper.Instance.AddEnterInfo(NewEnterInfo);
+                        count = SqliteHelper.Instance.AddEnterInfo(NewEnterInfo);
                         NewInfoTaxpayerSeq = NewEnterInfo.TaxpayerSeq;
                     }
                     else
                     {
-                        count = SqlliteHelper.Instance.UpdateEnterInfo(NewEnterInfo);
+                        count = SqliteHelper.Instance.UpdateEnterInfo(NewEnterInfo);
                     }
                     if (count > 0)
                     {
@@ -608,7 +608,7 @@ namespace Jalsaria.ViewModel
                 {
                     return;
                 }
-                SqlliteHelper.Instance.DeleteInvoiceInfo(info);
+                SqliteHelper.Instance.DeleteInvoiceInfo(info);
                 LoadInvoiceInfo();
             }
             catch (Exception er)
@@ -652,7 +652,7 @@ namespace Jalsaria.ViewModel
                 }
                 if (checkedKeys.Count > 0)
                 {
-                    SqlliteHelper.Instance.DeleteCheckedInvoiceInfo(checkedKeys);
+                    SqliteHelper.Instance.DeleteCheckedInvoiceInfo(checkedKeys);
                     Global.Count -= checkedKeys.Count;
                 }
                 LoadInvoiceInfo();
@@ -679,7 +679,7 @@ namespace Jalsaria.ViewModel
                 {
                     return;
                 }
-                SqlliteHelper.Instance.DeleteAllInvoiceInfo();
+                SqliteHelper.Instance.DeleteAllInvoiceInfo();
                 LoadInvoiceInfo();
             }
             catch (Exception er)
@@ -704,7 +704,7 @@ namespace Jalsaria.ViewModel
                 {
                     return;
                 }
-                SqlliteHelper.Instance.DeleteImportedInvoiceInfo();
+                SqliteHelper.Instance.DeleteImportedInvoiceInfo();
                 LoadInvoiceInfo();
             }
             catch (Exception er)
@@ -861,7 +861,7 @@ namespace Jalsaria.ViewModel
                 return;
             }
             info.Status = "已导入";
-            SqlliteHelper.Instance.UpdateInvoiceInfo(info);
+            SqliteHelper.Instance.UpdateInvoiceInfo(info);
             LoadInvoiceInfo();
         }
         /// <summary>
@@ -1104,9 +1104,9 @@ namespace Jalsaria.ViewModel
                             // Records are deduplicated by the store before insert, so a message
                             // delivered more than once (QoS 1 allows redelivery) adds one row
                             // only.
-                            if (!SqlliteHelper.Instance.IsExsitInvoiceInfo(info))
+                            if (!SqliteHelper.Instance.IsExistInvoiceInfo(info))
                             {
-                                SqlliteHelper.Instance.AddInvoiceInfo(info);
+                                SqliteHelper.Instance.AddInvoiceInfo(info);
                                 LoadInvoiceInfo();
                             }
                         }
@@ -1136,14 +1136,13 @@ namespace Jalsaria.ViewModel
         /// <returns></returns>
         private string CheckTextBox()
         {
-            string isExsit = "";
-            isExsit = string.IsNullOrEmpty(NewInfoTaxpayerCode) ||
+            string message = string.IsNullOrEmpty(NewInfoTaxpayerCode) ||
                            string.IsNullOrEmpty(NewInfoTaxDeviceNo) ||
                            string.IsNullOrEmpty(NewInfoTaxpayerName) ? "请先绑定税盘!" : "";
 
-            if (!string.IsNullOrEmpty(isExsit))
+            if (!string.IsNullOrEmpty(message))
             {
-                return isExsit;
+                return message;
             }
             if (!string.IsNullOrEmpty(NewInfoTelephone) && !IsTelPhone(NewInfoTelephone))
             {
@@ -1161,7 +1160,7 @@ namespace Jalsaria.ViewModel
             {
                 return "邮箱地址输入错误";
             }
-            return isExsit;
+            return message;
         }
 
         /// <summary>
@@ -1270,7 +1269,7 @@ namespace Jalsaria.ViewModel
             try
             {
                 ObcEnterinfo = new ObservableCollection<EnterInfoViewModel>();
-                var data = SqlliteHelper.Instance.GetEnterInfo();
+                var data = SqliteHelper.Instance.GetEnterInfo();
                 if (data != null)
                 {
                     for (int i = 0; i < data.Rows.Count; i++)
@@ -1323,11 +1322,11 @@ namespace Jalsaria.ViewModel
                 // An empty SearchInfo lists every stored record.
                 if (!string.IsNullOrEmpty(SearchInfo))
                 {
-                    data = SqlliteHelper.Instance.GetInvoiceInfo(SearchInfo);
+                    data = SqliteHelper.Instance.GetInvoiceInfo(SearchInfo);
                 }
                 else
                 {
-                    data = SqlliteHelper.Instance.GetInvoiceInfo();
+                    data = SqliteHelper.Instance.GetInvoiceInfo();
                 }
                 if (data != null)
                 {

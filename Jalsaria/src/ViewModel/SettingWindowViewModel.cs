@@ -44,7 +44,7 @@ namespace Jalsaria.ViewModel
                     if (!string.IsNullOrEmpty(CommNum) && Global.CommBar != null && Global.ApplyCommBar(CommNum))
                     {
                         Global.BarcodeGun = true;
-                        SqlliteHelper.Instance.UpdateSystemInfo("COMMNUM", CommNum);
+                        SqliteHelper.Instance.UpdateSystemInfo("COMMNUM", CommNum);
                     }
                 }
                 else
@@ -55,7 +55,7 @@ namespace Jalsaria.ViewModel
                     {
                         Global.DictSystemInfo["COMMNUM"] = "";
                     }
-                    SqlliteHelper.Instance.UpdateSystemInfo("COMMNUM", "");
+                    SqliteHelper.Instance.UpdateSystemInfo("COMMNUM", "");
                 }
                 RaisePropertyChanged("BarcodeGun");
             }

@@ -13,16 +13,16 @@ namespace Jalsaria.Helper
     /// Connections are not pooled, so no file handle outlives a call and the backup can replace
     /// the file.
     /// </summary>
-    public class SqlliteHelper
+    public class SqliteHelper
     {
-        private static readonly SqlliteHelper instance = new SqlliteHelper();
+        private static readonly SqliteHelper instance = new SqliteHelper();
 
-        public static SqlliteHelper Instance
+        public static SqliteHelper Instance
         {
             get { return instance; }
         }
 
-        private SqlliteHelper()
+        private SqliteHelper()
         { }
 
         private SqliteConnection Open()
@@ -36,7 +36,7 @@ namespace Jalsaria.Helper
             connection.Open();
             if (!exists)
             {
-                using (Stream stream = typeof(SqlliteHelper).Assembly.GetManifestResourceStream("Jalsaria.DB.Jalsaria.sql"))
+                using (Stream stream = typeof(SqliteHelper).Assembly.GetManifestResourceStream("Jalsaria.DB.Jalsaria.sql"))
                 using (StreamReader reader = new StreamReader(stream))
                 using (SqliteCommand command = new SqliteCommand(reader.ReadToEnd(), connection))
                 {
@@ -134,7 +134,7 @@ namespace Jalsaria.Helper
             return Query("SELECT * FROM t_invoice_info WHERE TaxpayerName LIKE @p0 OR TaxpayerCode LIKE @p0 ORDER BY UpdateDate DESC", "%" + search + "%");
         }
 
-        public bool IsExsitInvoiceInfo(InvoiceInfo info)
+        public bool IsExistInvoiceInfo(InvoiceInfo info)
         {
             return Query("SELECT InvoiceKey FROM t_invoice_info WHERE InvoiceKey = @p0", info.InvoiceKey).Rows.Count > 0;
         }
