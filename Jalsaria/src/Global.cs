@@ -262,13 +262,8 @@ namespace Jalsaria
         /// <returns></returns>
         internal static bool UpdateIsContinue(string isContinue)
         {
-            bool success = false;
             // Success means at least one row was changed. Zero rows count as failure.
-            if (SqliteHelper.Instance.UpdateIsContinue(isContinue) > 0)
-            {
-                success = true;
-            }
-            return success;
+            return SqliteHelper.Instance.UpdateIsContinue(isContinue) > 0;
         }
 
         /// <summary>
@@ -429,7 +424,7 @@ namespace Jalsaria
                 // The scanner may end a code with a carriage return. It is stripped here so that
                 // it is not sent as part of the Base64 payload.
                 code = code.EndsWith("\r") ? code.Substring(0, code.Length - 1) : code;
-                InvoiceInfo invoiceInfo = new InvoiceInfo();
+                InvoiceInfo invoiceInfo;
                 // The code is converted to bytes with Global.Encoding (UTF-8) before Base64
                 // encoding for the request.
                 code = EncodeBase64(code);
@@ -454,7 +449,7 @@ namespace Jalsaria
                         // same buyer twice refreshes the row instead of adding a duplicate.
                         if (!SqliteHelper.Instance.IsExistInvoiceInfo(invoiceInfo))
                         {
-                            result = SqliteHelper.Instance.AddInvoiceInfo(invoiceInfo); ;
+                            result = SqliteHelper.Instance.AddInvoiceInfo(invoiceInfo);
                         }
                         else
                         {
@@ -565,13 +560,8 @@ namespace Jalsaria
             bool success = false;
             try
             {
-                bool hasKey = false;
                 CommBar.GetComName();
-                if (ComSerialPorts.ContainsKey(CommNum))
-                {
-                    hasKey = true;
-                }
-                if (ComSerialPorts.Count >= 1 && hasKey && !CommBar.IsOpen)
+                if (ComSerialPorts.Count >= 1 && ComSerialPorts.ContainsKey(CommNum) && !CommBar.IsOpen)
                 {
                     // The chosen port is kept only in memory here. WatchComm reads this same entry
                     // when it reopens the port later.
@@ -630,11 +620,11 @@ namespace Jalsaria
             {
                 // The error dialog has to be shown on the UI thread, because this method may run
                 // from a worker thread.
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("读取数据库配置信息失败!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
                     messageBoxWindow.ShowDialog();
-                }));
+                });
                 LogHelper.ErrorLog("GetSystemInfo Error:", e);
             }
         }
@@ -648,14 +638,14 @@ namespace Jalsaria
             var Success = XmlService.XmlService.Instance.GetResponseForGetSysParameterRequest(Xml.XmlBuilder.Instance.GetSysParameterRequest());
             if (!Success)
             {
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
                     messageBoxWindow.ShowDialog();
                     // EndJalsaria ends the process after the user closes the message, so callers never
                     // see the false return.
                     EndJalsaria();
-                }));
+                });
             }
             else
             {
@@ -676,13 +666,13 @@ namespace Jalsaria
             var Success = XmlService.XmlService.Instance.GetResponseForGetSysTimeRequest(Xml.XmlBuilder.Instance.GetSysTimeRequest());
             if (!Success)
             {
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
                     messageBoxWindow.ShowDialog();
                     // A failed time request ends the application once the message is acknowledged.
                     EndJalsaria();
-                }));
+                });
             }
         }
     }

@@ -18,18 +18,13 @@ namespace Jalsaria
             InitializeComponent();
             ObriRel.LogHelper.WriteLog("Start Time:" + DateTime.Now.ToString(Global.DatetimeFormat));
 
-            string imageDocPath = string.Format("{0}开票指引.png", AppDomain.CurrentDomain.SetupInformation.ApplicationBase);
             this.DataContext = new ViewModel.JalsariaWindowViewModel();
 
             // Left is the work area width minus the window width, so the right edge sits on the
             // work area's right edge; a 1920-wide work area and a 300-wide window give Left =
             // 1620. With Top = 0 the window docks at the top right.
-            double left = System.Windows.SystemParameters.WorkArea.Width - (this.Width);
-            double workHeight = System.Windows.SystemParameters.WorkArea.Height; //任务栏可用高度
-            double workWidth = System.Windows.SystemParameters.PrimaryScreenWidth; //整个屏幕可用宽度
-            double height = System.Windows.SystemParameters.PrimaryScreenHeight; //整个屏幕可用高度
             Top = 0;
-            Left = left;
+            Left = System.Windows.SystemParameters.WorkArea.Width - this.Width;
             Topmost = true;
         }
 
@@ -48,7 +43,7 @@ namespace Jalsaria
             // Every close path comes through here, including the close button, so the confirmation
             // always appears. Answering no sets e.Cancel and keeps the window open.
             MessageBoxWindow mWindow = new MessageBoxWindow("确定退出吗？", "提示", EmbButton.YesNo);
-            ((Window)mWindow).ShowDialog();
+            mWindow.ShowDialog();
             if (EmbCommonValue.MessageBoxResult)
             {
                 if (Global.IsInitialize)

@@ -87,12 +87,12 @@ namespace Jalsaria
                             Global.QrCodePic.Save(win.FileName, win.FilterIndex == 1 ? System.Drawing.Imaging.ImageFormat.Jpeg
                                 : win.FilterIndex == 3 ? System.Drawing.Imaging.ImageFormat.Bmp : System.Drawing.Imaging.ImageFormat.Png);
                             MessageBoxWindow mWindow = new MessageBoxWindow("保存二维码成功!", "提示", EmbButton.OK);
-                            ((Window)mWindow).ShowDialog();
+                            mWindow.ShowDialog();
                         }
                         catch
                         {
                             MessageBoxWindow mWindow = new MessageBoxWindow("保存二维码失败!", "提示", EmbButton.OK);
-                            ((Window)mWindow).ShowDialog();
+                            mWindow.ShowDialog();
                         }
                     }
                 }
@@ -101,7 +101,7 @@ namespace Jalsaria
             {
                 ObriRel.LogHelper.ErrorLog("Save QrCode Error:", ex);
                 MessageBoxWindow mWindow = new MessageBoxWindow("保存二维码出错!", "错误", EmbButton.OK);
-                ((Window)mWindow).ShowDialog();
+                mWindow.ShowDialog();
             }
         }
 
@@ -122,14 +122,14 @@ namespace Jalsaria
                 else
                 {
                     MessageBoxWindow mWindow = new MessageBoxWindow("二维码丢失!", "提示", EmbButton.OK);
-                    ((Window)mWindow).ShowDialog();
+                    mWindow.ShowDialog();
                 }
             }
             catch (Exception ex)
             {
                 ObriRel.LogHelper.ErrorLog("Print QrCode Error:", ex);
                 MessageBoxWindow mWindow = new MessageBoxWindow("打印二维码出错!", "错误", EmbButton.OK);
-                ((Window)mWindow).ShowDialog();
+                mWindow.ShowDialog();
             }
         }
 

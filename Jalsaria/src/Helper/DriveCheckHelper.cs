@@ -30,9 +30,7 @@ namespace Jalsaria.Helper
                 // throws and ends in the catch block.
                 if (cntStr != "" && cntStr.Length >= 2)
                 {
-                    string cnt1 = cntStr.Substring(0, 1);
-                    string cnt2 = cntStr.Substring(1, 1);
-                    int cnt = int.Parse(cnt1) + int.Parse(cnt2);
+                    int cnt = int.Parse(cntStr.Substring(0, 1)) + int.Parse(cntStr.Substring(1, 1));
                     if (cnt > 1)
                     {
                         taxInfoMsg.Code = 0;

@@ -15,19 +15,18 @@ namespace Jalsaria.Helper
         public static string CreateQRCode(EnterInfo info)
         {
             String flag = "";
-            String CBarcodeString;
+            String barcodeString;
             try
             {
-                CBarcodeString = Global.DictSystemParam["100101"] + "?P=" + info.TaxpayerSeq;//服务端url + 税务编码
+                barcodeString = Global.DictSystemParam["100101"] + "?P=" + info.TaxpayerSeq;//服务端url + 税务编码
                 QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
                 // Each QR module is drawn 7 pixels wide.
                 qrCodeEncoder.QRCodeScale = 7;
-                Global.QrCodePic = qrCodeEncoder.Encode(CBarcodeString, Encoding.UTF8);
+                Global.QrCodePic = qrCodeEncoder.Encode(barcodeString, Encoding.UTF8);
                 flag = "成功";
             }
             catch (Exception ex)
             {
-                flag = "";
                 LogHelper.ErrorLog("CreateQRCode Error:", ex);
             }
             return flag;

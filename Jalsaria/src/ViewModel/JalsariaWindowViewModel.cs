@@ -159,10 +159,10 @@ namespace Jalsaria.ViewModel
         {
 
             //图片初始化
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 GuideImg = Global.GuideBackNoBanded;
-            }));
+            });
 
             //上传发票选中状态
             CheckInvoiceInfoCommand = new DelegateCommand<InvoiceInfo>(CheckInvoiceInfoExecute);
@@ -234,11 +234,11 @@ namespace Jalsaria.ViewModel
                     }
                     else
                     {
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow("未找到所设置的串口,如需更改请重新设置!", "提示", BrisaNo.MessageType.AllButton);
                             mes.ShowDialog();
-                        }));
+                        });
                     }
                 }
                 else
@@ -398,7 +398,7 @@ namespace Jalsaria.ViewModel
         {
             try
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     // The bound background, the QR code and the version upload need a saved
                     // TaxpayerSeq. Without it the guide shows the unbound image and no QR code.
@@ -417,7 +417,7 @@ namespace Jalsaria.ViewModel
                         GuideImg = Global.GuideBackNoBanded;
                         GuideQrcode = null;
                     }
-                }));
+                });
             }
             catch (Exception e)
             {
@@ -523,20 +523,20 @@ namespace Jalsaria.ViewModel
                         #region 保存数据到服务器失败
                         if (string.IsNullOrEmpty(seq))
                         {
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("无法连接服务器,企业信息保存失败,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
                                 mess.ShowDialog();
-                            }));
+                            });
 
                         }
                         else
                         {
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("企业信息保存失败:" + seq + ",请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
                                 mess.ShowDialog();
-                            }));
+                            });
 
                         }
                         return;
@@ -563,20 +563,20 @@ namespace Jalsaria.ViewModel
                         LoadEnterInfo();
                         //对象赋值 用于导入税盘
                         Global.TaxpayerSeq = NewEnterInfo.TaxpayerSeq;
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存成功!", "提示", BrisaNo.MessageType.AllButton);
                             mess.ShowDialog();
-                        }));
+                        });
                         StartMqttService(false);
                     }
                     else
                     {
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存到本地失败!", "提示", BrisaNo.MessageType.AllButton);
                             mess.ShowDialog();
-                        }));
+                        });
                     }
 
                     // Runs after both the success and the local-failure branches, but not after a
@@ -751,7 +751,7 @@ namespace Jalsaria.ViewModel
                 // shows the message and clears the fields.
                 if (!string.IsNullOrEmpty(t.Result.MsgData))
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         Global.TaxpayerSeq = "";
                         if (t.Result.Code == -100)
@@ -774,7 +774,7 @@ namespace Jalsaria.ViewModel
                             mes.ShowDialog();
                             ClearTextBox();
                         }
-                    }));
+                    });
                 }
                 //清空已绑定的公司信息
 
@@ -916,11 +916,11 @@ namespace Jalsaria.ViewModel
             {
                 if (!isAutoReconnect)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未绑定税控盘", "提示", BrisaNo.MessageType.AllButton);
                         mess.ShowDialog();
-                    }));
+                    });
                 }
                 return isConnected;
             }
@@ -928,11 +928,11 @@ namespace Jalsaria.ViewModel
             {
                 if (!isAutoReconnect)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未获取消息服务器地址,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
                         mess.ShowDialog();
-                    }));
+                    });
                 }
                 return isConnected;
             }
@@ -940,7 +940,7 @@ namespace Jalsaria.ViewModel
             {
                 if (!isAutoReconnect)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("无法连接服务器,是否重新连接服务器?", "提示",
                             "重连", "退出");
@@ -956,7 +956,7 @@ namespace Jalsaria.ViewModel
                         {
                             Global.EndJalsaria();
                         }
-                    }));
+                    });
                 }
 
             }
@@ -1036,7 +1036,7 @@ namespace Jalsaria.ViewModel
             // A closed connection has no subscriptions left. Clearing TopicId keeps the next
             // StartMqttService from unsubscribing a topic that is already gone.
             Global.TopicId = "";
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 //被动断开 重新连接
                 if (!Global.MqttDisconnect)
@@ -1044,7 +1044,7 @@ namespace Jalsaria.ViewModel
                     new Thread(ReconnectMqtt) { IsBackground = true, Name = "thd" }.Start();
                 }
 
-            }));
+            });
         }
         void SubscribeClient_MqttMsgUnsubscribed(object sender, uPLibrary.Networking.M2Mqtt.Messages.MqttMsgUnsubscribedEventArgs e)
         {
@@ -1066,7 +1066,7 @@ namespace Jalsaria.ViewModel
                 // exists-check and the insert for one message are not interleaved with another's.
                 lock (this)
                 {
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         string result = Encoding.UTF8.GetString(e.Message);
                         LogHelper.WriteLog(" MQTT PublishReceived Msg:" + result);
@@ -1114,7 +1114,7 @@ namespace Jalsaria.ViewModel
                         {
                             LogHelper.WriteLog(" MQTT Unknown Msg：" + result);
                         }
-                    }));
+                    });
                 }
             }
             catch (Exception er)
@@ -1240,7 +1240,7 @@ namespace Jalsaria.ViewModel
                         {
                             // The dialog shows the bare StartMqttService(false)-style prompt;
                             // answering yes saves through AddEnterInfoExecute.
-                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            Application.Current.Dispatcher.Invoke(() =>
                             {
                                 BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("检测到新税盘,是否保存!", "提示", BrisaNo.MessageType.YesOrNo);
                                 mess.ShowDialog();
@@ -1248,7 +1248,7 @@ namespace Jalsaria.ViewModel
                                 {
                                     AddEnterInfoExecute();
                                 }
-                            }));
+                            });
 
                         }
                     }
@@ -1295,7 +1295,7 @@ namespace Jalsaria.ViewModel
 
                             }
                         };
-                        Application.Current.Dispatcher.Invoke((Action)delegate
+                        Application.Current.Dispatcher.Invoke(delegate
                         {
                             ObcEnterinfo.Add(info);
                         });
@@ -1376,7 +1376,7 @@ namespace Jalsaria.ViewModel
                         info.BtnContent = info.InvoiceInfo.Status == "已导入" ? "重新导入" : "导入";
                         info.ReimportVisibility = info.InvoiceInfo.Status == "已导入" ? Visibility.Visible : Visibility.Hidden;
                         info.ImportVisibility = info.ReimportVisibility == Visibility.Hidden ? Visibility.Visible : Visibility.Hidden;
-                        Application.Current.Dispatcher.Invoke((Action)delegate
+                        Application.Current.Dispatcher.Invoke(delegate
                         {
                             ObcInvoiceinfo.Add(info);
                         });
