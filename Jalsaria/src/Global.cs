@@ -62,9 +62,9 @@ namespace Jalsaria
         /// </summary>
         public static bool IsInitialize = false;
         /// <summary>
-        /// 连接数统计
+        /// 选中条数
         /// </summary>
-        public static int Count = 0;
+        public static int CheckedCount = 0;
         /// <summary>
         /// 防伪驱动路径
         /// </summary>
@@ -140,11 +140,11 @@ namespace Jalsaria
         /// <summary>
         /// 免纳税设置封面
         /// </summary>
-        public static string GuideBackNoBanded = "Picture\\Guide1.png";
+        public static string GuideBackUnbound = "Picture\\Guide1.png";
         /// <summary>
         /// 免纳税设置封面 简要
         /// </summary>
-        public static string GuideBackBanded = $"Picture\\Guide.png";
+        public static string GuideBackBound = "Picture\\Guide.png";
         /// <summary>
         /// 发票名称委托
         /// </summary>
@@ -155,7 +155,7 @@ namespace Jalsaria
         /// 条码数据处理委托
         /// </summary>
         /// <param name="commBar"></param>
-        private delegate void ModifyButton_dg(CommBarHelper commBar);
+        private delegate void CodeReceiveHandler(CommBarHelper commBar);
 
         /// <summary>
         /// 发票名称事件
@@ -209,9 +209,9 @@ namespace Jalsaria
         /// <returns></returns>
         internal static bool GetInternetStatus()
         {
-            // Only the boolean result is used. The connection flags written to Desc are ignored.
-            int Desc = 0;
-            return NativeMethods.InternetGetConnectedState(ref Desc, 0);
+            // Only the boolean result is used. The connection flags it writes are ignored.
+            int flags = 0;
+            return NativeMethods.InternetGetConnectedState(ref flags, 0);
         }
 
         /// <summary>
@@ -498,7 +498,7 @@ namespace Jalsaria
                 // are run from CodeReceive, so it is marshalled to the UI dispatcher. Invoke
                 // blocks until CodeReceive returns, so a slow server call also holds this serial
                 // handler.
-                System.Windows.Application.Current.Dispatcher.Invoke(new ModifyButton_dg(CodeReceive), CommBar);
+                System.Windows.Application.Current.Dispatcher.Invoke(new CodeReceiveHandler(CodeReceive), CommBar);
                 // This runs only after CodeReceive has finished. Bytes that arrived during the
                 // upload are thrown away instead of being read as a second code.
                 CommBar.serialPort.DiscardInBuffer();

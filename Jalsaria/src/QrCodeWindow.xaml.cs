@@ -66,7 +66,7 @@ namespace Jalsaria
             Close();
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void BtnSave_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -105,7 +105,7 @@ namespace Jalsaria
             }
         }
 
-        private void Button1_Click(object sender, RoutedEventArgs e)
+        private void BtnPrint_Click(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -22,7 +22,7 @@ namespace Jalsaria
                 // as query parameters. If the Uri constructor or Navigate throws, the error is
                 // logged and the window still opens without the page.
                 Uri uri = new Uri(Global.FeedbackUrl + "?TaxpayerSeq=" + Global.TaxpayerSeq + "&TaxpayerCode=" + Global.TaxpayerCode + "&TaxDeviceNo=" + Global.TaxDeviceNo);//传入taxpayerSeq
-                CamWeb.Navigate(uri);
+                FeedbackWeb.Navigate(uri);
             }
             catch (Exception ex)
             {
@@ -73,7 +73,7 @@ namespace Jalsaria
             Process.Start(Global.WebPath);
         }
 
-        private void CamWeb_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        private void FeedbackWeb_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             Bi.IsBusy = false;
         }

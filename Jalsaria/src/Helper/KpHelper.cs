@@ -225,7 +225,7 @@ namespace Jalsaria.Helper
                 NativeMethods.GetClassName(hMainWnd, className, className.Capacity);
 
                 // For example, "WindowsForms10.Window.8.app.0.1a2b3c" gives ".0.1a2b3c".
-                string AppEnd = string.IsNullOrEmpty(className.ToString()) ? "" : className.ToString().Replace("WindowsForms10.Window.8.app", "");
+                string classSuffix = string.IsNullOrEmpty(className.ToString()) ? "" : className.ToString().Replace("WindowsForms10.Window.8.app", "");
                 // This child is found by its window text, not by its class.
                 hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, null, "FPtiankai_new");
                 if (IntPtr.Zero == hRetWnd)
@@ -240,7 +240,7 @@ namespace Jalsaria.Helper
                 // is absent, the method returns an error.
                 for (int i = 0; i < 2; i++)
                 {
-                    hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.Window.8.app" + AppEnd, null);
+                    hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.Window.8.app" + classSuffix, null);
                     if (IntPtr.Zero == hRetWnd)
                     {
                         if (i == 0)
@@ -279,7 +279,7 @@ namespace Jalsaria.Helper
 
 
                 //开户行及账号
-                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + AppEnd, null);
+                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + classSuffix, null);
                 if (IntPtr.Zero == hRetWnd)
                 {
                     flag = "SetJspValue Control-Bank BankAccount Not Found!";
@@ -298,7 +298,7 @@ namespace Jalsaria.Helper
                     return flag;
                 }
                 hMainWnd = hRetWnd;
-                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + AppEnd, null);
+                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + classSuffix, null);
                 if (IntPtr.Zero == hRetWnd)
                 {
                     flag = "SetJspValue Control-TaxpayerCode Not Found!";
@@ -317,7 +317,7 @@ namespace Jalsaria.Helper
                 hMainWnd = hRetWnd;
 
                 //地址、电话
-                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + AppEnd, null);
+                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + classSuffix, null);
                 if (IntPtr.Zero == hRetWnd)
                 {
                     flag = "SetJspValue Control-Address Telephone Not Found!";
@@ -333,7 +333,7 @@ namespace Jalsaria.Helper
                     return flag;
                 }
                 hMainWnd = hRetWnd;
-                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + AppEnd, null);
+                hRetWnd = NativeMethods.FindWindowEx(hMainWnd, IntPtr.Zero, "WindowsForms10.EDIT.app" + classSuffix, null);
                 if (IntPtr.Zero == hRetWnd)
                 {
                     flag = "SetJspValue Control-TaxpayerName Not Found!";

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Newtonsoft.Json;
-using Comm = uPLibrary.Networking.M2Mqtt;
+using M2Mqtt = uPLibrary.Networking.M2Mqtt;
 
 
 namespace Jalsaria.MqttService
@@ -43,7 +43,7 @@ namespace Jalsaria.MqttService
             }
         }
 
-        public Comm.MqttClient SubscribeClient
+        public M2Mqtt.MqttClient SubscribeClient
         {
             get;
             set;
@@ -55,7 +55,7 @@ namespace Jalsaria.MqttService
             {
                 // If a key is absent or the port text is not an integer, the error is only logged
                 // and SubscribeClient stays null.
-                SubscribeClient = new Comm.MqttClient(Global.DictSystemParam["100201"], int.Parse(Global.DictSystemParam["100202"]));
+                SubscribeClient = new M2Mqtt.MqttClient(Global.DictSystemParam["100201"], int.Parse(Global.DictSystemParam["100202"]));
                 
             }
             catch (Exception ex)
@@ -98,7 +98,7 @@ namespace Jalsaria.MqttService
 
                 // QoS 1 with retain set. The broker may deliver the message more than once, and it
                 // keeps the last message on the topic for later subscribers.
-                SubscribeClient.Publish(targetId, Encoding.UTF8.GetBytes(jsonString), Comm.Protocol.MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE, true);
+                SubscribeClient.Publish(targetId, Encoding.UTF8.GetBytes(jsonString), M2Mqtt.Protocol.MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE, true);
                 flag = true;
             }
             catch (Exception ex)

@@ -161,7 +161,7 @@ namespace Jalsaria.ViewModel
             //图片初始化
             Application.Current.Dispatcher.Invoke(() =>
             {
-                GuideImg = Global.GuideBackNoBanded;
+                GuideImg = Global.GuideBackUnbound;
             });
 
             //上传发票选中状态
@@ -199,7 +199,7 @@ namespace Jalsaria.ViewModel
                         SelectedTabItem = 1;
                     }
                     //读取税盘上的企业信息
-                    BandEnterInfoExecute();
+                    BindEnterInfoExecute();
                     LoadInvoiceInfo();
                     InitCommBar();
                 }
@@ -404,7 +404,7 @@ namespace Jalsaria.ViewModel
                     // TaxpayerSeq. Without it the guide shows the unbound image and no QR code.
                     if (!string.IsNullOrEmpty(Global.TaxpayerSeq))
                     {
-                        GuideImg = Global.GuideBackBanded;
+                        GuideImg = Global.GuideBackBound;
                         QRCodeHelper.CreateQRCode(NewEnterInfo);
                         GuideQrcode = Global.BitmapToBitmapImage(Global.QrCodePic);
                         //// 上传版本
@@ -414,7 +414,7 @@ namespace Jalsaria.ViewModel
                     }
                     else
                     {
-                        GuideImg = Global.GuideBackNoBanded;
+                        GuideImg = Global.GuideBackUnbound;
                         GuideQrcode = null;
                     }
                 });
@@ -452,9 +452,9 @@ namespace Jalsaria.ViewModel
         {
             get { return new DelegateCommand(() => { DelImportedInvoiceInfoExecute(); }); }
         }
-        public ICommand BandEnterInfoCommand //绑定税盘公司信息
+        public ICommand BindEnterInfoCommand //绑定税盘公司信息
         {
-            get { return new DelegateCommand(() => { BandEnterInfoExecute(); }); }
+            get { return new DelegateCommand(() => { BindEnterInfoExecute(); }); }
         }
         /// <summary>
         /// 生成二维码
@@ -625,8 +625,8 @@ namespace Jalsaria.ViewModel
         {
             try
             {
-                // Global.Count is the checked-row counter kept by the check commands.
-                if (Global.Count < 1)
+                // Global.CheckedCount is the checked-row counter kept by the check commands.
+                if (Global.CheckedCount < 1)
                 {
                     BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请选择信息!", "提示", BrisaNo.MessageType.AllButton);
                     mess.ShowDialog();
@@ -653,7 +653,7 @@ namespace Jalsaria.ViewModel
                 if (checkedKeys.Count > 0)
                 {
                     SqliteHelper.Instance.DeleteCheckedInvoiceInfo(checkedKeys);
-                    Global.Count -= checkedKeys.Count;
+                    Global.CheckedCount -= checkedKeys.Count;
                 }
                 LoadInvoiceInfo();
 
@@ -721,29 +721,29 @@ namespace Jalsaria.ViewModel
         private void CheckInvoiceInfoExecute(InvoiceInfo info)
         {
             // The key must already be in the dictionary (LoadInvoiceInfo adds every row it lists);
-            // the indexer throws otherwise. Global.Count follows the number of checked rows, and
+            // the indexer throws otherwise. Global.CheckedCount follows the number of checked rows, and
             // unchecking any row clears IsAllChecked.
             dictObcInvoiceinfoCheckStatus[info.InvoiceKey] = !dictObcInvoiceinfoCheckStatus[info.InvoiceKey];
             if (dictObcInvoiceinfoCheckStatus[info.InvoiceKey])
             {
-                Global.Count++;
+                Global.CheckedCount++;
             }
             else
             {
                 IsAllChecked = false;
-                Global.Count--;
+                Global.CheckedCount--;
             }
         }
         /// <summary>
         /// 绑定公司信息
         /// </summary>
-        private void BandEnterInfoExecute()
+        private void BindEnterInfoExecute()
         {
-            Task<Msg> bandEnterInfoTask = new Task<Msg>(() => DriveCheckHelper.GetTaxInfo());
-            bandEnterInfoTask.Start();
+            Task<Msg> bindEnterInfoTask = new Task<Msg>(() => DriveCheckHelper.GetTaxInfo());
+            bindEnterInfoTask.Start();
             IsBusy = true;
             BusyContent = "正在读取中,请稍后!";
-            bandEnterInfoTask.ContinueWith(t =>
+            bindEnterInfoTask.ContinueWith(t =>
             {
                 IsBusy = false;
                 // A non-empty MsgData means the read reported a problem. Code -100 offers to start
@@ -885,18 +885,18 @@ namespace Jalsaria.ViewModel
         {
 
             // Copies IsAllChecked to every listed row and to its dictionary entry. With an empty
-            // list, Global.Count is left unchanged.
+            // list, Global.CheckedCount is left unchanged.
             foreach (var item in ObcInvoiceinfo)
             {
                 item.IsChecked = IsAllChecked;
                 dictObcInvoiceinfoCheckStatus[item.InvoiceInfo.InvoiceKey] = IsAllChecked;
                 if (IsAllChecked)
                 {
-                    Global.Count = ObcInvoiceinfo.Count;
+                    Global.CheckedCount = ObcInvoiceinfo.Count;
                 }
                 else
                 {
-                    Global.Count = 0;
+                    Global.CheckedCount = 0;
                 }
             }
         }
