@@ -8,24 +8,10 @@ namespace BrisaNo
         public static bool MessageBoxResult;
     }
 
-    /// <summary>Button sets by the callers' names: the value is MessageBoxWindow's Buttonnum.</summary>
-    public static class MessageType
-    {
-        public const int AllButton = 1;
-        public const int YesOrNo = 2;
-    }
-
+    /// <summary>Button sets: the value is MessageBoxWindow's Buttonnum.</summary>
     public static class EmbButton
     {
         public const int OK = 1;
         public const int YesNo = 2;
-    }
-
-    public partial class MessageBoxWindow
-    {
-        public static class ButtonType
-        {
-            public const int OnlyEnter = 1;
-        }
     }
 }

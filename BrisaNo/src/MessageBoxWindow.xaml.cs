@@ -23,7 +23,7 @@ namespace BrisaNo
         /// shows whatever the last dialog set.
         /// </summary>
         public static string Msg = "具体提示信息";
-        public static int Buttonnum = 1;
+        public static int Buttonnum = EmbButton.OK;
         /// <summary>
         /// Init dialog
         /// </summary>
@@ -32,7 +32,7 @@ namespace BrisaNo
             InitializeComponent();
             Title = string.IsNullOrEmpty(title) ? Title : title + " !";
             Msg = string.IsNullOrEmpty(msg) ? Msg : msg;
-            Buttonnum = 2;
+            Buttonnum = EmbButton.YesNo;
             // Only "重连" gives the reconnect/exit set; any other yes text, including null, gives
             // yes/no.
             if (yes == "是" || yes != "重连")
@@ -65,7 +65,7 @@ namespace BrisaNo
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            if (Buttonnum == 1)
+            if (Buttonnum == EmbButton.OK)
             {
                 this.btnOK.Visibility = Visibility.Visible;
                 this.btnYes.Visibility =Visibility.Hidden;
@@ -77,7 +77,7 @@ namespace BrisaNo
                 this.btnUpdate.Visibility = Visibility.Hidden;
                 this.btnNoUpdate.Visibility = Visibility.Hidden;
             }
-            if (Buttonnum == 2)
+            if (Buttonnum == EmbButton.YesNo)
             {
                 this.btnOK.Visibility = Visibility.Hidden;
                 this.btnYes.Visibility = Visibility.Visible;

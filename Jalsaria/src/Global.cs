@@ -622,7 +622,7 @@ namespace Jalsaria
                 // from a worker thread.
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
-                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("读取数据库配置信息失败!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
+                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("读取数据库配置信息失败!", "提示", BrisaNo.EmbButton.OK);
                     messageBoxWindow.ShowDialog();
                 });
                 LogHelper.ErrorLog("GetSystemInfo Error:", e);
@@ -640,7 +640,7 @@ namespace Jalsaria
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
-                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
+                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                     messageBoxWindow.ShowDialog();
                     // EndJalsaria ends the process after the user closes the message, so callers never
                     // see the false return.
@@ -668,7 +668,7 @@ namespace Jalsaria
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
-                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.MessageBoxWindow.ButtonType.OnlyEnter);
+                    BrisaNo.MessageBoxWindow messageBoxWindow = new BrisaNo.MessageBoxWindow("无法连接服务器,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                     messageBoxWindow.ShowDialog();
                     // A failed time request ends the application once the message is acknowledged.
                     EndJalsaria();

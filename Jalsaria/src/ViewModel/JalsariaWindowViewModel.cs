@@ -236,7 +236,7 @@ namespace Jalsaria.ViewModel
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow("未找到所设置的串口,如需更改请重新设置!", "提示", BrisaNo.MessageType.AllButton);
+                            BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow("未找到所设置的串口,如需更改请重新设置!", "提示", BrisaNo.EmbButton.OK);
                             mes.ShowDialog();
                         });
                     }
@@ -488,14 +488,14 @@ namespace Jalsaria.ViewModel
             {
                 if (!Global.IsInitialize)
                 {
-                    BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("离线中,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
+                    BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("离线中,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                     mess.ShowDialog();
                     return;
                 }
                 string checkMessage = CheckTextBox();
                 if (!string.IsNullOrEmpty(checkMessage))
                 {
-                    BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(checkMessage, "提示", BrisaNo.MessageType.AllButton);
+                    BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(checkMessage, "提示", BrisaNo.EmbButton.OK);
                     mes.ShowDialog();
                     return;
                 }
@@ -525,7 +525,7 @@ namespace Jalsaria.ViewModel
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("无法连接服务器,企业信息保存失败,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
+                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("无法连接服务器,企业信息保存失败,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                                 mess.ShowDialog();
                             });
 
@@ -534,7 +534,7 @@ namespace Jalsaria.ViewModel
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("企业信息保存失败:" + seq + ",请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
+                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("企业信息保存失败:" + seq + ",请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                                 mess.ShowDialog();
                             });
 
@@ -565,7 +565,7 @@ namespace Jalsaria.ViewModel
                         Global.TaxpayerSeq = NewEnterInfo.TaxpayerSeq;
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存成功!", "提示", BrisaNo.MessageType.AllButton);
+                            BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存成功!", "提示", BrisaNo.EmbButton.OK);
                             mess.ShowDialog();
                         });
                         StartMqttService(false);
@@ -574,7 +574,7 @@ namespace Jalsaria.ViewModel
                     {
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存到本地失败!", "提示", BrisaNo.MessageType.AllButton);
+                            BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存到本地失败!", "提示", BrisaNo.EmbButton.OK);
                             mess.ShowDialog();
                         });
                     }
@@ -587,7 +587,7 @@ namespace Jalsaria.ViewModel
             catch (Exception er)
             {
                 LogHelper.ErrorLog("AddEnterInfoExecute Error:", er);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存失败!", "错误", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("保存失败!", "错误", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -600,7 +600,7 @@ namespace Jalsaria.ViewModel
             try
             {
                 BrisaNo.MessageBoxWindow messBox = new BrisaNo.MessageBoxWindow("确定要删除该信息吗？", "提示",
-                    BrisaNo.MessageType.YesOrNo);
+                    BrisaNo.EmbButton.YesNo);
                 messBox.ShowDialog();
                 // The dialog's answer is read from the shared EmbCommonValue.MessageBoxResult
                 // after ShowDialog returns, so it has to be read before another box opens.
@@ -614,7 +614,7 @@ namespace Jalsaria.ViewModel
             catch (Exception er)
             {
                 LogHelper.ErrorLog("DelInvoiceInfoExecute Error:", er);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -628,12 +628,12 @@ namespace Jalsaria.ViewModel
                 // Global.CheckedCount is the checked-row counter kept by the check commands.
                 if (Global.CheckedCount < 1)
                 {
-                    BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请选择信息!", "提示", BrisaNo.MessageType.AllButton);
+                    BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请选择信息!", "提示", BrisaNo.EmbButton.OK);
                     mess.ShowDialog();
                     return;
                 }
                 BrisaNo.MessageBoxWindow messBox = new BrisaNo.MessageBoxWindow("确定要删除已选中信息吗？", "提示",
-                    BrisaNo.MessageType.YesOrNo);
+                    BrisaNo.EmbButton.YesNo);
                 messBox.ShowDialog();
                 if (!BrisaNo.EmbCommonValue.MessageBoxResult)
                 {
@@ -661,7 +661,7 @@ namespace Jalsaria.ViewModel
             catch (Exception er)
             {
                 LogHelper.ErrorLog("DelCheckedInvoiceInfoExecute Error:", er);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -673,7 +673,7 @@ namespace Jalsaria.ViewModel
             try
             {
                 BrisaNo.MessageBoxWindow messBox = new BrisaNo.MessageBoxWindow("确定要删除全部信息吗？", "提示",
-                    BrisaNo.MessageType.YesOrNo);
+                    BrisaNo.EmbButton.YesNo);
                 messBox.ShowDialog();
                 if (!BrisaNo.EmbCommonValue.MessageBoxResult)
                 {
@@ -685,7 +685,7 @@ namespace Jalsaria.ViewModel
             catch (Exception er)
             {
                 LogHelper.ErrorLog("DelAllInvoiceInfoExecute Error:", er);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -698,7 +698,7 @@ namespace Jalsaria.ViewModel
             {
 
                 BrisaNo.MessageBoxWindow messBox = new BrisaNo.MessageBoxWindow("确定要删除已导入信息吗？", "提示",
-                    BrisaNo.MessageType.YesOrNo);
+                    BrisaNo.EmbButton.YesNo);
                 messBox.ShowDialog();
                 if (!BrisaNo.EmbCommonValue.MessageBoxResult)
                 {
@@ -710,7 +710,7 @@ namespace Jalsaria.ViewModel
             catch (Exception er)
             {
                 LogHelper.ErrorLog("DelImportedInvoiceInfoExecute Error:", er);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("删除出错!", "错误", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -757,7 +757,7 @@ namespace Jalsaria.ViewModel
                         if (t.Result.Code == -100)
                         {
                             BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(t.Result.MsgData, "提示",
-                             BrisaNo.MessageType.YesOrNo);
+                             BrisaNo.EmbButton.YesNo);
                             mes.ShowDialog();
                             if (BrisaNo.EmbCommonValue.MessageBoxResult)
                             {
@@ -770,7 +770,7 @@ namespace Jalsaria.ViewModel
                         else
                         {
                             BrisaNo.MessageBoxWindow mes = new BrisaNo.MessageBoxWindow(t.Result.MsgData, "提示",
-                            BrisaNo.MessageType.AllButton);
+                            BrisaNo.EmbButton.OK);
                             mes.ShowDialog();
                             ClearTextBox();
                         }
@@ -800,7 +800,7 @@ namespace Jalsaria.ViewModel
         {
             if (!Global.IsInitialize)
             {
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("离线中,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("离线中,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
@@ -808,20 +808,20 @@ namespace Jalsaria.ViewModel
             // first one that fails shows its message and stops.
             if (NewEnterInfo == null || string.IsNullOrEmpty(NewEnterInfo.TaxDeviceNo) || string.IsNullOrEmpty(NewEnterInfo.TaxpayerCode) || string.IsNullOrEmpty(NewEnterInfo.TaxpayerName))
             {
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请先绑定税盘!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请先绑定税盘!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
             if (string.IsNullOrEmpty(NewEnterInfo.TaxpayerSeq))
             {
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请先保存企业信息!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请先保存企业信息!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
             // Parameter 100101 must be present before a QR code is built.
             if (!Global.DictSystemParam.ContainsKey("100101"))
             {
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未获取二维码格式!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未获取二维码格式!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
@@ -833,7 +833,7 @@ namespace Jalsaria.ViewModel
             if (string.IsNullOrEmpty(qrCodeChecked.Result))
             {
                 LogHelper.WriteLog("CreateQRCodeExecute Failed");
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("生成二维码失败!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("生成二维码失败!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
@@ -856,7 +856,7 @@ namespace Jalsaria.ViewModel
             if (!string.IsNullOrEmpty(result))
             {
                 LogHelper.WriteLog(result);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请打开【增值税发票税控开票软件】开票界面后重试!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请打开【增值税发票税控开票软件】开票界面后重试!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
                 return;
             }
@@ -873,7 +873,7 @@ namespace Jalsaria.ViewModel
             if (!string.IsNullOrEmpty(result))
             {
                 LogHelper.WriteLog(result);
-                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请打开【增值税发票税控开票软件】开票界面后重试!", "提示", BrisaNo.MessageType.AllButton);
+                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("请打开【增值税发票税控开票软件】开票界面后重试!", "提示", BrisaNo.EmbButton.OK);
                 mess.ShowDialog();
             }
         }
@@ -918,7 +918,7 @@ namespace Jalsaria.ViewModel
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未绑定税控盘", "提示", BrisaNo.MessageType.AllButton);
+                        BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未绑定税控盘", "提示", BrisaNo.EmbButton.OK);
                         mess.ShowDialog();
                     });
                 }
@@ -930,7 +930,7 @@ namespace Jalsaria.ViewModel
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未获取消息服务器地址,请稍后重试!", "提示", BrisaNo.MessageType.AllButton);
+                        BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("未获取消息服务器地址,请稍后重试!", "提示", BrisaNo.EmbButton.OK);
                         mess.ShowDialog();
                     });
                 }
@@ -989,7 +989,7 @@ namespace Jalsaria.ViewModel
                             MqttClientService.CreateInstance().SubscribeClient.Unsubscribe(new string[] { Global.TopicId });
                         }
                         //消息订阅
-                        MqttClientService.CreateInstance().SubscribeClient.Subscribe(new string[] { Global.TaxpayerSeq }, new byte[] { 1 });
+                        MqttClientService.CreateInstance().SubscribeClient.Subscribe(new string[] { Global.TaxpayerSeq }, new byte[] { uPLibrary.Networking.M2Mqtt.Protocol.MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE });
                         Global.TopicId = Global.TaxpayerSeq;
                     }
                     isConnected = true;
@@ -1242,7 +1242,7 @@ namespace Jalsaria.ViewModel
                             // answering yes saves through AddEnterInfoExecute.
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("检测到新税盘,是否保存!", "提示", BrisaNo.MessageType.YesOrNo);
+                                BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("检测到新税盘,是否保存!", "提示", BrisaNo.EmbButton.YesNo);
                                 mess.ShowDialog();
                                 if (BrisaNo.EmbCommonValue.MessageBoxResult)
                                 {
