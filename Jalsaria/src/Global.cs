@@ -102,7 +102,7 @@ namespace Jalsaria
         /// </summary>
         public static Bitmap QrCodePic;
         /// <summary>
-        /// Etic更新备份文件夹
+        /// Jalsaria更新备份文件夹
         /// </summary>
         public static string JalsariaUpdateBackPath = $"{AppDomain.CurrentDomain.SetupInformation.ApplicationBase}JalsariaUpdate";
         /// <summary>
@@ -330,18 +330,18 @@ namespace Jalsaria
             // port is closed before Exit because nothing runs after Exit.
             UpdateIsContinue("0");
             BackupDatabase();
-            CloseComBarHelper();
+            CloseCommBarHelper();
             Environment.Exit(0);
         }
 
         /// <summary>
-        /// 结束Etic并运行EticUpdate
+        /// 结束Jalsaria并运行JalsariaUpdate
         /// </summary>
         internal static void EndJalsariaAndRunJalsariaUpdate()
         {
             UpdateIsContinue("0");
             BackupDatabase();
-            CloseComBarHelper();
+            CloseCommBarHelper();
             // The updater lies beside the program, as the database does. It starts before this
             // process exits.
             Process.Start($"{AppDomain.CurrentDomain.SetupInformation.ApplicationBase}JalsariaUpdate.exe");
@@ -351,7 +351,7 @@ namespace Jalsaria
         /// <summary>
         /// 关闭条码枪
         /// </summary>
-        internal static void CloseComBarHelper()
+        internal static void CloseCommBarHelper()
         {
             if (CommBar != null)
             {

@@ -31,7 +31,7 @@ namespace Jalsaria.Helper
         }
 
         /// <summary>
-        /// A new port each time, since CloseComBarHelper disposes the old one.
+        /// A new port each time, since CloseCommBarHelper disposes the old one.
         /// </summary>
         public void SerialPortValue(string portName, int baudRate)
         {

@@ -50,7 +50,7 @@ namespace Jalsaria.ViewModel
                 else
                 {
                     Global.BarcodeGun = false;
-                    Global.CloseComBarHelper();
+                    Global.CloseCommBarHelper();
                     if (Global.DictSystemInfo != null)
                     {
                         Global.DictSystemInfo["COMMNUM"] = "";
