@@ -168,7 +168,7 @@ namespace Jalsaria
         /// </summary>
         /// <param name="bitmap"></param>
         /// <returns></returns>
-        public static System.Windows.Media.Imaging.BitmapSource BitmapToBitmapImage(Bitmap bitmap)
+        public static System.Windows.Media.Imaging.BitmapSource BitmapToBitmapSource(Bitmap bitmap)
         {
             try
             {

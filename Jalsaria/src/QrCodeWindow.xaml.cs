@@ -46,7 +46,7 @@ namespace Jalsaria
         {
             // The image is converted from Global.QrCodePic at call time. A later change to
             // QrCodePic shows only after this is called again.
-            imgQrCode.Source = Global.BitmapToBitmapImage(Global.QrCodePic);
+            imgQrCode.Source = Global.BitmapToBitmapSource(Global.QrCodePic);
         }
 
         /// <summary>

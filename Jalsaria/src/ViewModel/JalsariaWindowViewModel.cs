@@ -406,7 +406,7 @@ namespace Jalsaria.ViewModel
                     {
                         GuideImg = Global.GuideBackBound;
                         QRCodeHelper.CreateQRCode(NewEnterInfo);
-                        GuideQrcode = Global.BitmapToBitmapImage(Global.QrCodePic);
+                        GuideQrcode = Global.BitmapToBitmapSource(Global.QrCodePic);
                         //// 上传版本
                         XmlService.XmlService.Instance.GetResponseForUploadVersionRequest(
                             XmlBuilder.Instance.UploadVersionRequest(Global.TaxpayerSeq, Global.TaxpayerCode,
@@ -1238,8 +1238,7 @@ namespace Jalsaria.ViewModel
                         //出现未保存税盘
                         if (!string.IsNullOrEmpty(NewInfoTaxpayerCode) && !string.IsNullOrEmpty(NewInfoTaxpayerName) && !string.IsNullOrEmpty(NewInfoTaxDeviceNo) && ObcEnterinfo.Count > 0)
                         {
-                            // The dialog shows the bare StartMqttService(false)-style prompt;
-                            // answering yes saves through AddEnterInfoExecute.
+                            // Answering yes saves the new device's company through AddEnterInfoExecute.
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 BrisaNo.MessageBoxWindow mess = new BrisaNo.MessageBoxWindow("检测到新税盘,是否保存!", "提示", BrisaNo.EmbButton.YesNo);
